@@ -147,6 +147,7 @@ public class AlarmItem : MonoBehaviour {
 
     private void save()
     {
+        G.needToCheckAlarm = true;
         G.save();
     }
 }

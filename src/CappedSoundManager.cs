@@ -63,9 +63,7 @@ public class CappedSoundManager : MonoBehaviour
                 za.scrapedSound();
             else
                 za.walkSound();
-            // This wait is created but never yielded, so every sound in one pass plays in the same
-            // frame.
-            new WaitForSeconds(delay);
+            yield return new WaitForSeconds(delay);
         }
         yield return new WaitForSeconds (delay);
         // Starts a fresh coroutine after each pass, so the loop runs for as long as this component

@@ -40,8 +40,28 @@ using ZombieAlarm;
 			updateLabels();
 		}
 
+		/// <summary>
+		/// Shows the time left until the nearest booked alarm (normal or snooze), 00 when none.
+		/// </summary>
 		private void updateLabels()
 		{
+			DateTime now = DateTime.UtcNow;
+			TimeSpan left = TimeSpan.Zero;
+			foreach (AlarmInfo info in G.saveData.alarmInfos)
+			{
+				foreach (DateTime time in new DateTime[] { info.normalAlarmTime, info.snoozeAlarmTime })
+				{
+					if (time > now && (left == TimeSpan.Zero || time - now < left))
+						left = time - now;
+				}
+			}
+
+			if (hourLabel != null)
+				hourLabel.text = ((int)left.TotalHours).ToString("D2");
+			if (minuteLabel != null)
+				minuteLabel.text = left.Minutes.ToString("D2");
+			if (secondLabel != null)
+				secondLabel.text = left.Seconds.ToString("D2");
 		}
 
 		private void Update()

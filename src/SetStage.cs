@@ -672,6 +672,7 @@ public class SetStage : MonoBehaviour {
 	
 	void tutorialBoosterSetting()
 	{
+		tempFirearmType = G.booster.firearmType;
 		// Index 2 and type 2 go together, and the mg_4 sound matches the type-2 branch in Setting.
 		G.booster.firearm = G.gameData.firearms[2];
 		G.currentBullet = G.booster.firearm.maxBullet;

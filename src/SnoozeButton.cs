@@ -17,7 +17,7 @@ public class SnoozeButton : MonoBehaviour {
 	/// </summary>
 	void OnClick()
 	{
-		GM.Instance.enableCheckAlarm = true;
+		GM.Instance.needToCheckAlarm = true;
 		GM.Instance.loadScene("Main", false, false);
 	}
 }

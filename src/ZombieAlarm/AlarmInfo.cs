@@ -518,7 +518,7 @@ namespace ZombieAlarm
 
         #region clone & migration
         /// <summary>
-        /// setAlarmTime is assigned, not copied; snoozeRequestTime is not carried over and stays at
+        /// setAlarmTime is copied; snoozeRequestTime is not carried over and stays at
         /// the sentinel.
         /// </summary>
         public AlarmInfo clone()
@@ -528,7 +528,7 @@ namespace ZombieAlarm
             newObject.isAlarmEnabled = this.isAlarmEnabled;
             newObject.normalAlarmTime = this.normalAlarmTime;
             newObject.repeatDayFlag = this.repeatDayFlag;
-            newObject.setAlarmTime = this.setAlarmTime;
+            newObject.setAlarmTime = this.setAlarmTime.clone();
             newObject.snoozeAlarmTime = this.snoozeAlarmTime;
             newObject.snoozeMinute = this.snoozeMinute;
             newObject.sound = this.sound;
