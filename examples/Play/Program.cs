@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using Phone;
 
 /// <summary>
 /// The example host: does the engine's part (scenes, frames) and passes a user's actions in, one a
@@ -16,7 +17,16 @@ public static class Host
 		Start(args.Length > 0 ? args[0] : Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
-			Console.Write(Do(line));
+		{
+			try
+			{
+				Console.Write(Do(line));
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("error: " + e.Message);
+			}
+		}
 	}
 
 	/// <summary>
@@ -120,23 +130,26 @@ public static class Host
 		s.AppendLine("scene " + Application.loadedLevelName);
 		foreach (GameObject g in Engine.Objects.Where(g => g.activeInHierarchy).ToList())
 		{
-			foreach (UILabel label in g.GetComponents<UILabel>())
+			UILabel label = g.GetComponent<UILabel>();
+			UISprite sprite = g.GetComponent<UISprite>();
+			tk2dSprite tk2dSprite = g.GetComponent<tk2dSprite>();
+			if (label != null)
 				s.AppendLine(string.Format("{0} = \"{1}\"", PathOf(g), label.text));
-			foreach (UISprite sprite in g.GetComponents<UISprite>())
+			if (sprite != null)
 				s.AppendLine(string.Format("{0} = [{1}]", PathOf(g), sprite.spriteName));
-			foreach (tk2dSprite sprite in g.GetComponents<tk2dSprite>())
-				s.AppendLine(string.Format("{0} = [{1}]", PathOf(g), sprite.CurrentSpriteName));
+			if (tk2dSprite != null)
+				s.AppendLine(string.Format("{0} = [{1}]", PathOf(g), tk2dSprite.CurrentSpriteName));
 		}
 
 		AlarmService phone = AlarmService.Instance;
-		foreach (AlarmService.Booking alarm in phone.Alarms)
-			s.AppendLine(string.Format("phone alarm {0} {1} {2}", alarm.key, alarm.time, alarm.repeatFlag));
+		foreach (BookedAlarm alarm in phone.Alarms)
+			s.AppendLine(string.Format("phone alarm {0} {1} {2}", alarm.Key, alarm.Time, alarm.RepeatFlag));
 		if (phone.OpenDialog != null)
-			s.AppendLine(string.Format("phone dialog {0} | {1} | {2}", phone.OpenDialog.title, phone.OpenDialog.message, string.Join(", ", phone.OpenDialog.buttons)));
+			s.AppendLine(string.Format("phone dialog {0} | {1} | {2}", phone.OpenDialog.Title, phone.OpenDialog.Message, string.Join(", ", phone.OpenDialog.Buttons)));
 		if (phone.LastUrl != null)
 			s.AppendLine("phone url " + phone.LastUrl);
-		foreach (KeyValuePair<string, string> sent in PlayMakerFSM.SentEvents)
-			s.AppendLine(string.Format("event {0} {1}", sent.Key, sent.Value));
+		foreach ((string objectName, string eventName) sent in PlayMakerFSM.SentEvents)
+			s.AppendLine(string.Format("event {0} {1}", sent.objectName, sent.eventName));
 		PlayMakerFSM.SentEvents.Clear();
 		return s.ToString();
 	}

@@ -20,7 +20,7 @@ public static class Scenes
 		Engine.RegisterPrefab("Prefabs/MovieList/MovieContent", () => { GameObject g = Wired<MovieItem>(new GameObject("MovieContent")).gameObject; g.AddComponent<MovieContentButton>(); return g; });
 		Engine.RegisterPrefab("Prefabs/Story/StoryItem", () => Tree("StoryItem", "Chapter", "Title", "AcquireDate", "StoryImage", "NewMark").AddComponent<StoryItem>().gameObject);
 		Engine.RegisterPrefab("Prefabs/dummy/effect", () => new GameObject("effect").AddComponent<tk2dSpriteAnimator>().gameObject);
-		Engine.RegisterPrefab("Prefabs/Main/AlarmItem", () => Wired<AlarmItem>(new GameObject("AlarmItem")).gameObject);
+		Engine.RegisterPrefab("Prefabs/Main/AlarmItem", AlarmItem);
 		Engine.RegisterPrefab("Prefabs/History/HistoryItem", HistoryItem);
 		Engine.RegisterPrefab("Prefabs/History/DeadLine", () => new GameObject("DeadLine"));
 		Engine.RegisterPrefab("Prefabs/Leaderboard/CountryFlagItem", () => Tree("CountryFlagItem", "CountryNameLabel", "CountryFlagSprite").AddComponent<CountryFlagItem>().gameObject);
@@ -31,7 +31,7 @@ public static class Scenes
 			Engine.RegisterPrefab("Prefabs/Zombies/" + name, () => Zombie(name));
 		}
 
-		Engine.RegisterScene("Main", Main);
+		Engine.RegisterScene("Main", MainScene);
 		Engine.RegisterScene("AlarmSetting", AlarmSetting);
 		Engine.RegisterScene("AlarmRepeatDaySetting", AlarmSetting);
 		Engine.RegisterScene("Game", Game);
@@ -110,6 +110,8 @@ public static class Scenes
 				field.SetValue(component, Make(field.Name, g));
 			else if (typeof(Component).IsAssignableFrom(field.FieldType))
 				field.SetValue(component, Make(field.Name, g).AddComponent(field.FieldType));
+			if (field.GetValue(component) is UISprite)
+				((UISprite)field.GetValue(component)).spriteName = field.Name;
 		}
 		return component;
 	}
@@ -150,6 +152,15 @@ public static class Scenes
 		return g;
 	}
 
+	static GameObject AlarmItem()
+	{
+		AlarmItem item = Wired<AlarmItem>(new GameObject("AlarmItem"));
+		foreach (UILabel day in new[] { item.sunLabel, item.monLabel, item.tueLabel, item.wedLabel, item.thuLabel, item.friLabel, item.satLabel })
+			day.text = day.name.Substring(0, 3).ToUpper();
+		item.colon.text = ":";
+		return item.gameObject;
+	}
+
 	static GameObject HistoryItem()
 	{
 		GameObject g = new GameObject("HistoryItem");
@@ -178,7 +189,7 @@ public static class Scenes
 	#endregion
 
 	#region scenes
-	static void Main()
+	static void MainScene()
 	{
 		MainSetting main = Wired<MainSetting>(new GameObject("MainSetting"));
 		main.movieNewIcon.gameObject.SetActive(false);
