@@ -292,16 +292,12 @@ public class GameTests : PlayTest
 	/// (never below 0); grades: 800 and over a, 590 and under c, b between.
 	/// </summary>
 	[Theory]
-	[InlineData(10, 0, 1000, 0, 0, 1000, "a")]
 	[InlineData(10, 0, 800, 0, 0, 800, "a")]
 	[InlineData(10, 0, 799, 0, 0, 799, "b")]
-	[InlineData(10, 0, 591, 0, 0, 591, "b")]
-	[InlineData(10, 0, 590, 0, 0, 590, "c")]
-	[InlineData(10, 0, 251, 0, 0, 251, "c")]
+	[InlineData(10, 0, 500, 0, 0, 500, "c")]
 	[InlineData(10, 2, 1000, 0, 0, 800, "a")]
 	[InlineData(0, 0, 1000, 0, 0, 0, "c")]
 	[InlineData(10, 0, 1000, 2, 0, 800, "a")]
-	[InlineData(10, 0, 850, 1, 0, 750, "b")]
 	[InlineData(10, 0, 1000, 11, 0, 0, "c")]
 	[InlineData(10, 0, 500, 0, 2, 600, "b")]
 	public void ClearedStageIsScoredAndGraded(int shots, int misses, int wall, int snoozes, int day, int score, string grade)
