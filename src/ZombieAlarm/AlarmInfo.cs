@@ -295,9 +295,9 @@ namespace ZombieAlarm
             if (repeatDayFlag != 0)    // 반복인 경우만 체크한다.
             {
                 realAlarmTime = realAlarmTime.AddDays(-1);
-                // Adding 7 before the -1 keeps the index non-negative; for a Sunday date i is 6,
-                // so the loop below starts at Saturday.
-                int i = (int)realAlarmTime.DayOfWeek - 1 + 7; // 시작값, Sunday = 0
+                // Adding 7 keeps the index non-negative; the loop below starts at the date's own
+                // weekday (i % 7), so a Sunday date is checked as Sunday.
+                int i = (int)realAlarmTime.DayOfWeek + 7; // 시작값, Sunday = 0
 
                 // 이전 알람 날짜를 먼저 확인한다.(위에서 하루빼므로 같은 요일이 뽑힐수 있음)
                 for (int prevIdx = i + 7; prevIdx > i; --prevIdx)
