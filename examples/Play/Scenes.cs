@@ -264,6 +264,7 @@ public static class Scenes
 		SetStage stage = Wired<SetStage>(gameManager, "alarmSetting");
 		stage.gameOverDialog.SetActive(false);
 		stage.snoozeButton.AddComponent<SnoozeButton>();
+		stage.snoozeButton.name = "SnoozeButton";
 
 		GameUiSetting ui = Wired<GameUiSetting>(new GameObject("GameUiSetting"), "gameManager");
 		ui.gameManager = gameManager;
