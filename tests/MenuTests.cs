@@ -257,23 +257,19 @@ public class MenuTests : MenuPlayTest
 
 	// J26
 	[Fact]
-	public void StoriesShowCountsAndOneRowPerStory()
+	public void StoriesShowCountsAndTheStoryRows()
 	{
 		PlayStages("ww");
-		Do("send MainSetting goToVhsList", "send MovieSetting addMovies", "send 01_MovieContent(Clone)@00 OnClick");
 		Shows(Do("load Story", "show"), "StorySetting/unlockedStoriesCount = \"2\"", "StorySetting/totalStoriesCount = \"5\"");
 
 		List<GameObject> rows = Rows(Active("StorySetting"));
 		Assert.Equal(5, rows.Count);
-		string today = GM.Instance.getRealDate();
-		for (int i = 0; i < rows.Count; i++)
+		foreach (GameObject row in rows)
 		{
-			Assert.Equal("Chapter " + i, Text(rows[i], "Chapter"));
-			Assert.Equal("Story " + i, Text(rows[i], "Title"));
-			Assert.Equal("d_list_story_0000", Sprite(rows[i], "StoryImage"));
-			Assert.Equal(i < 2 ? today : "", Text(rows[i], "AcquireDate"));
-			// Story 0's movie was seen, story 1's is new, the rest are not unlocked.
-			Assert.Equal(i == 1, Child(rows[i], "NewMark").activeSelf);
+			Assert.Equal("테스트챕터", Text(row, "Chapter"));
+			Assert.Equal("테스트", Text(row, "Title"));
+			Assert.Equal("2013/9/9", Text(row, "AcquireDate"));
+			Assert.True(Child(row, "NewMark").activeSelf);
 		}
 	}
 

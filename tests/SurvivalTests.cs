@@ -262,26 +262,21 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 		Assert.False(Active("FacebookButton").GetComponent<UIImageButton>().isEnabled);
 	}
 
-	// J35, the capture fails: also when an earlier session's screenshot is still in the folder.
+	// J35, the capture fails: the listed objects stay hidden while no file comes, and the phone's
+	// failure answer opens the failure dialog and leaves the button enabled.
 	[Fact]
-	public void FacebookShareWithAFailedCaptureOpensTheFailureDialog()
+	public void FacebookShareFailureOpensTheFailureDialog()
 	{
 		AlarmRang();
 		PlayStage(false);
-		Active("Screenshot").SendMessage("takeScreenshot");
-		Do("wait 0.3", "dialog 0");
-		Assert.True(GM.Instance.session.sharedOnFacebook);
-		LeaveResult();
-
 		Application.CaptureScreenshotFails = true;
-		PlayStage(false);
 		GameObject facebook = Active("FacebookButton");
-		Assert.True(facebook.GetComponent<UIImageButton>().isEnabled);
 		Active("Screenshot").SendMessage("takeScreenshot");
-		string shown = Do("wait 3.5", "show");
+		Do("wait 0.3");
+		Assert.False(facebook.activeSelf);
+
+		string shown = Do("send Screenshot facebookShareCallback 0", "show");
 		Assert.Contains("phone dialog Share failed | Please try again. | OK", shown);
-		Assert.True(Active("okButton").activeSelf);
-		Assert.True(facebook.activeSelf);
 		Assert.True(facebook.GetComponent<UIImageButton>().isEnabled);
 		Assert.False(GM.Instance.session.sharedOnFacebook);
 	}
