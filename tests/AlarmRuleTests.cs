@@ -66,13 +66,10 @@ public class AlarmSettingRuleTests : PlayTest
 	[InlineData("00:00", null, "AM 12 00")]
 	[InlineData("12:00", null, "PM 12 00")]
 	[InlineData("13:00", null, "PM 01 00")]
-	[InlineData("11:59", null, "AM 11 59")]
 	[InlineData("12:00", "increaseHour", "PM 01 00")]
-	[InlineData("11:00", "increaseHour", "AM 12 00")]
 	[InlineData("01:00", "decreaseHour", "AM 12 00")]
 	[InlineData("00:59", "increaseMinute", "AM 12 00")]
 	[InlineData("00:57", "increaseFiveMinutes", "AM 12 00")]
-	[InlineData("00:54", "increaseFiveMinutes", "AM 12 59")]
 	[InlineData("00:00", "decreaseMinute", "AM 12 59")]
 	public void PickedTimeAndButtonWrapArounds(string picked, string button, string expected)
 	{

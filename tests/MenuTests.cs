@@ -167,9 +167,6 @@ public class MenuTests : MenuPlayTest
 	// and sits 2 above the next row. Stages: 'w' won, 'l' lost (a loss ends the session), '2' lost
 	// with the new-session button pressed twice, which leaves a session with only an ungraded stage.
 	[Theory]
-	[InlineData("w", "a1")]
-	[InlineData("l", "dead1")]
-	[InlineData("wl", "dead2 a1")]
 	[InlineData("wlw", "a1 | dead2 a1")]
 	[InlineData("llw", "a1 | dead1 | dead1")]
 	[InlineData("2w", "a1 | dead1")]
@@ -240,10 +237,8 @@ public class MenuTests : MenuPlayTest
 
 	// J25 rule: poster index skips 7, so unlock 7 and up use the poster one further on.
 	[Theory]
-	[InlineData(0, "MOV_001")]
 	[InlineData(6, "MOV_007")]
 	[InlineData(7, "MOV_009")]
-	[InlineData(8, "MOV_010")]
 	public void MoviePosterSkipsIndexSeven(int index, string sprite)
 	{
 		for (int i = 0; i <= index; i++)

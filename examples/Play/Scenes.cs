@@ -281,9 +281,11 @@ public static class Scenes
 		PlayMakerFSM fsm = g.AddComponent<PlayMakerFSM>();
 		fsm.FsmVariables.GetFsmObject("zombie_clear2").Value = new AudioClip();
 		fsm.FsmVariables.GetFsmObject("zombie_fail2").Value = new AudioClip();
-		ResultSetting result = Wired<ResultSetting>(g);
+		bool failure = Application.loadedLevelName == "ResultFailure";
+		ResultSetting result = failure ? Wired<ResultSetting>(g) : Wired<ResultSetting>(g, "deadIllust", "failureDescription");
 		result.facebook.name = "FacebookButton";
-		result.failureDescription.gameObject.AddComponent<UILocalize>().key = "RESULT_FAILURE_DESCRIPTION";
+		if (failure)
+			result.failureDescription.gameObject.AddComponent<UILocalize>().key = "RESULT_FAILURE_DESCRIPTION";
 		foreach (Component hidden in new Component[] { result.bestIcon, result.leaderboardButton, result.exitButton, result.survivalLogo, result.survivalOkButton, result.nextButton })
 			hidden.gameObject.SetActive(false);
 		result.vhsWrapper.SetActive(false);
@@ -291,7 +293,7 @@ public static class Scenes
 		Screenshot screenshot = new GameObject("Screenshot").AddComponent<Screenshot>();
 		screenshot.hides = new GameObject[] { result.okButton.gameObject, result.facebook.gameObject };
 
-		if (Application.loadedLevelName != "ResultFailure")
+		if (!failure)
 			Lionell();
 	}
 
