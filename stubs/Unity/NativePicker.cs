@@ -11,9 +11,6 @@ public class NativePicker
 
 	public static NativePicker Instance { get { return current ?? (current = new NativePicker()); } }
 
-	/// <summary>Whether a picker waits for an answer.</summary>
-	public bool IsOpen { get { return callback != null; } }
-
 	/// <summary>The time the open picker was shown with.</summary>
 	public DateTime OpenTime { get; private set; }
 

@@ -15,7 +15,7 @@ namespace UnityEngine
 
 		/// <summary>
 		/// A host-registered prefab; else a file under Resources/ beside the program (.txt/.json:
-		/// TextAsset, .wav/.ogg/.mp3: AudioClip); else, for an asset type, a blank one of that type.
+		/// TextAsset, .wav: AudioClip); else, for an asset type, a blank one of that type.
 		/// </summary>
 		public static Object Load(string path, Type type)
 		{
@@ -40,7 +40,7 @@ namespace UnityEngine
 		{
 			if (loaded.TryGetValue(path, out Object asset)) return asset;
 			string baseName = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-			foreach (string ext in new[] { ".txt", ".json", ".wav", ".ogg", ".mp3" })
+			foreach (string ext in new[] { ".txt", ".json", ".wav" })
 			{
 				if (!File.Exists(baseName + ext)) continue;
 				if (ext == ".txt" || ext == ".json")
@@ -93,7 +93,6 @@ namespace UnityEngine
 		{
 			public Dictionary<string, string> strings = new Dictionary<string, string>();
 			public Dictionary<string, int> ints = new Dictionary<string, int>();
-			public Dictionary<string, float> floats = new Dictionary<string, float>();
 		}
 
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
@@ -112,10 +111,6 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue) => prefs.ints.TryGetValue(key, out int value) ? value : defaultValue;
 
-		public static float GetFloat(string key) => GetFloat(key, 0f);
-
-		public static float GetFloat(string key, float defaultValue) => prefs.floats.TryGetValue(key, out float value) ? value : defaultValue;
-
 		public static void SetString(string key, string value)
 		{
 			Remove(key);
@@ -130,24 +125,9 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static void SetFloat(string key, float value)
-		{
-			Remove(key);
-			prefs.floats[key] = value;
-			Save();
-		}
-
-		public static bool HasKey(string key) => prefs.strings.ContainsKey(key) || prefs.ints.ContainsKey(key) || prefs.floats.ContainsKey(key);
-
 		public static void DeleteKey(string key)
 		{
 			Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll()
-		{
-			prefs = new Stored();
 			Save();
 		}
 
@@ -161,7 +141,6 @@ namespace UnityEngine
 		{
 			prefs.strings.Remove(key);
 			prefs.ints.Remove(key);
-			prefs.floats.Remove(key);
 		}
 
 		/// <summary>Reads the file in persistentDataPath, or starts empty.</summary>
