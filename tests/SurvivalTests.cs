@@ -70,7 +70,7 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 	/// <summary>
 	/// SurvivalScore open and its request answered (the loading indicator hidden again).
 	/// </summary>
-	static bool LeaderboardLoaded() => Application.loadedLevelName == "SurvivalScore" && !LoadingClock().activeSelf;
+	static bool LeaderboardLoaded() => Application.loadedLevelName == "SurvivalScore" && LoadingClock()?.activeSelf == false;
 
 	static GameObject FlagRow(string countryName) =>
 		Engine.Objects.Single(g => g.name == "CountryFlagItem(Clone)" && Text(g, "CountryNameLabel") == countryName);
