@@ -250,6 +250,8 @@ public class GM : MonoBehaviour {
 
 	public void quitOrMain()
 	{
+		// 스테이지가 끝나며 꺼진 알람(반복 없는 알람)을 시스템에서도 지운다.
+		checkAlarm();
 		if (startedByAlarm)
 			Application.Quit();
 		else

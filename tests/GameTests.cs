@@ -417,6 +417,9 @@ public class GameTests : PlayTest
 		Assert.Contains("phone dialog Exit | Save and leave? | Yes, No", shown);
 		Do("dialog 0");
 		Assert.True(Engine.QuitRequested);
+		// The one-shot alarm that rang is off now, and no longer booked with the phone.
+		Assert.Empty(Phone.AlarmService.Instance.Alarms);
+		Assert.Null(GM.db.normalSaveData.alarmInfos[0].normalAlarmSystemKey);
 		Restart();
 		Session session = G.session;
 		Assert.Equal(2, session.stageSaveDatas.Count);
