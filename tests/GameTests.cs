@@ -56,13 +56,6 @@ public class GameTests : PlayTest
 		Engine.Step();
 	}
 
-	/// <summary>Each line is among what `show` printed.</summary>
-	static void Shows(string shown, params string[] lines)
-	{
-		foreach (string line in lines)
-			Assert.Contains(line + "\n", shown);
-	}
-
 	void AssertNoScriptErrors()
 	{
 		Assert.DoesNotContain("Exception in", log.ToString());

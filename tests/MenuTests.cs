@@ -100,15 +100,6 @@ public abstract class MenuPlayTest : PlayTest
 		Assert.True(condition(), "waited 10 s in vain");
 	}
 
-	/// <summary>
-	/// Each line is among what show printed.
-	/// </summary>
-	protected static void Shows(string shown, params string[] lines)
-	{
-		foreach (string line in lines)
-			Assert.Contains(line, shown);
-	}
-
 	protected static GameObject LoadingClock() => Engine.Objects.SingleOrDefault(g => g.name == "ClockLoadingIndicator(Clone)");
 }
 

@@ -30,6 +30,15 @@ public abstract class PlayTest : IDisposable
 	}
 
 	/// <summary>
+	/// Each line is a whole line of what `show` printed.
+	/// </summary>
+	protected static void Shows(string shown, params string[] lines)
+	{
+		foreach (string line in lines)
+			Assert.Contains(line + "\n", shown);
+	}
+
+	/// <summary>
 	/// The program started again on the same save folder.
 	/// </summary>
 	protected void Restart()
