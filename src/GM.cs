@@ -240,6 +240,17 @@ public class GM : MonoBehaviour {
 			}
 		}
 
+		if (rung == null && PlayerPrefs.GetString("alarmAmPm") != "")
+		{
+			// InstantAlarm 이 남긴 시각으로 반복 없는 새 알람을 울린다. 다음 스테이지가 다시 쓰지 않도록 지운다.
+			rung = new AlarmInfo();
+			rung.setAlarmTime.amPm = PlayerPrefs.GetString("alarmAmPm");
+			rung.setAlarmTime.hour = PlayerPrefs.GetInt("alarmHour");
+			rung.setAlarmTime.minute = PlayerPrefs.GetInt("alarmMinute");
+			foreach (string key in new string[] { "alarmAmPm", "alarmHour", "alarmMinute", "alarmSecond" })
+				PlayerPrefs.DeleteKey(key);
+		}
+
 		startedByAlarm = (rung != null);
 		if (rung != null)
 		{

@@ -88,7 +88,7 @@ public class AlarmTests : PlayTest
 		Assert.DoesNotContain(Row + "boxAlarmOn", shown);
 		shown = Do("send 0_AlarmItem(Clone) onClick", "show");
 		Assert.Contains(Sprite(Row + "boxAlarmOn", "boxAlarmOn"), shown);
-		Assert.Contains("phone alarm 1 " + Next(7, 0) + " 0", shown);
+		Assert.Contains("phone alarm 2 " + Next(7, 0) + " 0", shown);
 	}
 
 	/// <summary>J3: a new alarm starts at the defaults and saves what was set on screen.</summary>
@@ -261,7 +261,7 @@ public class AlarmTests : PlayTest
 		Assert.Equal("2", Alarm().normalAlarmSystemKey);
 	}
 
-	/// <summary>J11: the instant alarm makes the phone ring within its seconds.</summary>
+	/// <summary>J11: the instant alarm makes the phone ring within its seconds, and its stage can be cleared.</summary>
 	[Fact]
 	public void InstantAlarmRings()
 	{
@@ -270,6 +270,10 @@ public class AlarmTests : PlayTest
 		Assert.Null(Phone.OpenDialog);
 		Do("wait 3.2");
 		Assert.Contains("phone dialog Alarm |", Do("show"));
+		string shown = Do("dialog 0", "send GameManager Spawn", "tap normalZombie(Clone)", "send GameManager ShootFirearm", "send GameManager clearStage", "wait 1", "show");
+		Assert.Contains("scene ResultSuccess", shown);
+		Assert.Contains(Label("ResultSetting/snoozeCount", "0"), shown);
+		Assert.Equal("", PlayerPrefs.GetString("alarmAmPm"));
 	}
 
 	/// <summary>J12: Main counts down to the alarm booked for the coming hour; 00 with none.</summary>
