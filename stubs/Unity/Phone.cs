@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Text.Json;
 using Phone;
 
 namespace UnityEngine
@@ -135,14 +136,18 @@ namespace Phone
 	/// <summary>An open native dialog.</summary>
 	public sealed record PhoneDialog(string Title, string Message, string[] Buttons);
 
-	/// <summary>The game's Java plugin and the device behind it: alarms, dialogs, volume, store, share.</summary>
+	/// <summary>
+	/// The game's Java plugin and the device behind it: alarms, dialogs, volume, store, share.
+	/// The booked alarms outlive the app, kept in PhoneAlarms.json in the app's data folder.
+	/// </summary>
 	public class AlarmService
 	{
 		const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
 		static AlarmService instance;
 
-		readonly List<BookedAlarm> alarms = new List<BookedAlarm>();
+		List<BookedAlarm> alarms = new List<BookedAlarm>();
 		int nextKey = 1;
+		readonly string file;
 		bool paid;
 		Action<int> answer;
 		object context;
@@ -151,6 +156,23 @@ namespace Phone
 		public static AlarmService Instance { get { return instance ?? (instance = new AlarmService()); } }
 
 		public static AlarmService getInstance() => Instance;
+
+		sealed record Booked(List<BookedAlarm> Alarms, int NextKey);
+
+		public AlarmService()
+		{
+			if (string.IsNullOrEmpty(UnityEngine.Application.persistentDataPath)) return;
+			file = Path.Combine(UnityEngine.Application.persistentDataPath, "PhoneAlarms.json");
+			if (!File.Exists(file)) return;
+			Booked booked = JsonSerializer.Deserialize<Booked>(File.ReadAllText(file));
+			alarms = booked.Alarms;
+			nextKey = booked.NextKey;
+		}
+
+		void Keep()
+		{
+			if (file != null) File.WriteAllText(file, JsonSerializer.Serialize(new Booked(alarms, nextKey)));
+		}
 
 		/// <summary>Booked alarms in key order.</summary>
 		public IReadOnlyList<BookedAlarm> Alarms { get { return alarms.ToArray(); } }
@@ -186,10 +208,14 @@ namespace Phone
 			DateTime.ParseExact(time, TimeFormat, CultureInfo.InvariantCulture);
 			BookedAlarm alarm = new BookedAlarm((nextKey++).ToString(CultureInfo.InvariantCulture), time, repeatDayFlag);
 			alarms.Add(alarm);
+			Keep();
 			return alarm.Key;
 		}
 
-		public void unregisterAlarm(string key) => alarms.RemoveAll(a => a.Key == key);
+		public void unregisterAlarm(string key)
+		{
+			if (alarms.RemoveAll(a => a.Key == key) > 0) Keep();
+		}
 
 		public void instantAlarm(int seconds) => registerAlarm(DateTime.Now.AddSeconds(seconds).ToString(TimeFormat, CultureInfo.InvariantCulture), 0);
 
@@ -245,10 +271,12 @@ namespace Phone
 		/// </summary>
 		internal void Ring(DateTime now)
 		{
+			bool rung = false;
 			foreach (BookedAlarm alarm in alarms.ToArray())
 			{
 				DateTime due = DateTime.ParseExact(alarm.Time, TimeFormat, CultureInfo.InvariantCulture);
 				if (due > now) continue;
+				rung = true;
 				UnityPlayer.UnitySendMessage("AndroidManager", "gameOrSnooze", alarm.Key);
 				int index = alarms.IndexOf(alarm);
 				if ((alarm.RepeatFlag & 0x7F) == 0)
@@ -260,6 +288,7 @@ namespace Phone
 				while (next <= now || (alarm.RepeatFlag & (1 << (int)next.DayOfWeek)) == 0) next = next.AddDays(1);
 				alarms[index] = alarm with { Time = next.ToString(TimeFormat, CultureInfo.InvariantCulture) };
 			}
+			if (rung) Keep();
 		}
 
 		internal static void Reset() => instance = null;
