@@ -90,6 +90,11 @@ public static class Host
 			case "dialog":
 				AlarmService.Instance.AnswerDialog(int.Parse(words[1]));
 				break;
+			case "type":
+				// as the input field does while the player types: TEXT is the rest of the line
+				string[] typed = line.Trim().Split(new[] { ' ' }, 3);
+				Find(words[1]).GetComponent<UILabel>().text = typed.Length > 2 ? typed[2] : "";
+				break;
 			case "pick":
 				string[] time = words[1].Split(':');
 				NativePicker.Instance.Answer(int.Parse(time[0]), int.Parse(time[1]));
