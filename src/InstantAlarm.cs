@@ -34,10 +34,10 @@ public class InstantAlarm : MonoBehaviour {
 		int tempHour = cloneNow.Hour;
 		int tempMinute = cloneNow.Minute;
 		int tempSecond = cloneNow.Second;
-		// Stored as 12-hour parts, so 15 becomes 3 PM and 0 becomes 12 AM.
-		if (tempHour > 12) {
+		// Stored as 12-hour parts, so 15 becomes 3 PM, 12 stays 12 PM and 0 becomes 12 AM.
+		if (tempHour >= 12) {
 			tempAmPm = "PM";
-			tempHour -= 12;
+			tempHour = (tempHour - 1) % 12 + 1;
 		} else if (tempHour == 0) {
 			tempHour = 12;
 		}
