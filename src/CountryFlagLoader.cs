@@ -21,6 +21,7 @@ public class CountryFlagLoader : MonoBehaviour
 	public GameObject itemPrefab;
 
 	bool flagLoaded = false;
+	bool flagLoading = false;
 
 	GameObject countryFlagDialog;
 	GameObject inputDialog;
@@ -90,7 +91,11 @@ public class CountryFlagLoader : MonoBehaviour
 			// The first request only starts loading; the dialog opens when the coroutine finishes.
 			if( !flagLoaded ) {
 				GM.Instance.showLoading (true);
-				StartCoroutine("loadFlagData");
+				// A press while the list is still loading starts no second load.
+				if( !flagLoading ) {
+					flagLoading = true;
+					StartCoroutine("loadFlagData");
+				}
 			} else {
 				countryFlagDialog.SetActive (true);
 				inputDialog.SetActive (false);

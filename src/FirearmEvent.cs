@@ -87,7 +87,7 @@ public class FirearmEvent : MonoBehaviour
 		// Each effect spawns at the current pointer position, so delayed effects follow a moving
 		// touch.
 		Vector3 position = Camera.main.ScreenToWorldPoint (new Vector3(Input.mousePosition.x, Input.mousePosition.y, Input.mousePosition.z + 1.0f ));
-		GameObject effectObject = Instantiate(Resources.Load("Prefabs/dummy/effect"), position, new Quaternion(0.0f, 0.0f, 0.0f, 0.0f)) as GameObject;
+		GameObject effectObject = Instantiate(Resources.Load("Prefabs/dummy/effect"), position, Quaternion.identity) as GameObject;
 		tk2dSpriteAnimator effect = effectObject.GetComponent<tk2dSpriteAnimator>();
 		effect.Play(clip);
 		// Effect objects destroy themselves when their animation ends.
@@ -99,7 +99,7 @@ public class FirearmEvent : MonoBehaviour
 		yield return new WaitForSeconds( time );
 		
 		Vector3 position = Camera.main.ScreenToWorldPoint (new Vector3(Input.mousePosition.x, Input.mousePosition.y, Input.mousePosition.z + 1.0f ));
-		GameObject effectObject = Instantiate(Resources.Load("Prefabs/dummy/effect"), position, new Quaternion(0.0f, 0.0f, 0.0f, 0.0f)) as GameObject;
+		GameObject effectObject = Instantiate(Resources.Load("Prefabs/dummy/effect"), position, Quaternion.identity) as GameObject;
 		tk2dSpriteAnimator effect = effectObject.GetComponent<tk2dSpriteAnimator>();
 		effect.Play(clip);
 		effect.AnimationCompleted = this.completeAnimation;

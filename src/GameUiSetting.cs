@@ -76,6 +76,7 @@ public class GameUiSetting : MonoBehaviour {
 		}
 		
 		currentTime.text = string.Format("{0:D2}:{1:D2}", hour, dateTime.Minute);
+		StopCoroutine("waitAndCall");
 		StartCoroutine("waitAndCall", 5000);
 	}
 	void setPistol(){

@@ -73,6 +73,7 @@ public class LionellSpineManager : MonoBehaviour {
 		yield return new WaitForSeconds(success.Duration + Random.Range(0.5f, 2.0f));
 		
 		lionellAnimation.animationName = stand.Name;
+		yield return new WaitForSeconds(stand.Duration);
 		StartCoroutine("playLoopSuccessAnimation");
 	}
 	

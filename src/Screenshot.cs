@@ -101,7 +101,9 @@ using UnityEngine;
 			string filename = "screenshot.png";
 			AndroidManager.getInstance().callJavaMethod("persistentDataPath", Application.persistentDataPath);
 			// A relative file name is written under persistentDataPath, which is where
-			// checkSavedScreenshot looks.
+			// checkSavedScreenshot looks; an earlier capture's file is removed first, so only
+			// this capture's file ends the wait.
+			System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, filename));
 			Application.CaptureScreenshot(filename);
 			StartCoroutine("checkSavedScreenshot", filename);
 		}

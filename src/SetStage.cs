@@ -352,8 +352,7 @@ public class SetStage : MonoBehaviour {
 		else
 			zombiePrefab = zombieSpawnerFSM.FsmVariables.GetFsmGameObject("normalZombie").Value;
 		
-		// An all-zero quaternion is not a valid unit rotation.
-		GameObject zombie = (GameObject)Instantiate(zombiePrefab, new Vector3(position.x, position.y, position.z), new Quaternion(0, 0, 0, 0));
+		GameObject zombie = (GameObject)Instantiate(zombiePrefab, new Vector3(position.x, position.y, position.z), Quaternion.identity);
 		
 		ZombieAction zombieAction = zombie.GetComponent<ZombieAction>();
 		zombieAction.type = zombieType;
@@ -366,7 +365,7 @@ public class SetStage : MonoBehaviour {
 			// its own lane and depth.
 			zombieFSM.FsmVariables.GetFsmVector3("targetPosition").Value = new Vector3(-500, position.y, position.z);
 		}
-		else if(zombieType != DOG_ZOMBIE || zombieType != SHEPHERD_ZOMBIE)
+		else if(zombieType != DOG_ZOMBIE && zombieType != SHEPHERD_ZOMBIE)
 		{
 			zombieFSM.FsmVariables.GetFsmVector3("targetPosition").Value = new Vector3(-450, position.y, position.z);
 		}

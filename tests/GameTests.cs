@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using ZombieAlarm;
@@ -109,7 +110,9 @@ public class GameTests : PlayTest
 			Assert.Contains((int)p.y, lanes);
 			Assert.InRange(p.z - p.y, 0, count - 1);
 			Assert.InRange(p.x, -380, 800);
-			Assert.Equal(new Vector3(-450, p.y, p.z), target);
+			// Dogs and shepherds keep their own graph's target.
+			bool ownTarget = z.GetComponent<ZombieAction>().type is 3 or 5;
+			Assert.Equal(ownTarget ? Vector3.zero : new Vector3(-450, p.y, p.z), target);
 		}
 		// The first insideSpawnCount pool entries start on screen (x below 650), the rest past the
 		// right edge; a boss stands at x 60 wherever its entry is.
@@ -237,6 +240,11 @@ public class GameTests : PlayTest
 		Shows(shown, "GameUiSetting/firearmIcon = [icon_pistol]", "GameUiSetting/currentBullet = \"∞\"");
 		Assert.DoesNotContain("alphaIcon", shown);
 		Assert.DoesNotContain("markIcon", shown);
+		// The clock, updated each frame, keeps one waiting coroutine and not one more a frame.
+		Func<int> running = () => ((System.Collections.IList)typeof(Engine).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Count;
+		int waiting = running();
+		Do("wait 0.1");
+		Assert.Equal(waiting, running());
 		AssertNoScriptErrors();
 	}
 

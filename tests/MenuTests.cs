@@ -275,8 +275,8 @@ public class MenuTests : MenuPlayTest
 		Assert.Equal("ResultSuccess", Application.loadedLevelName);
 		SkeletonAnimation success = Active("Lionell").GetComponent<SkeletonAnimation>();
 		Assert.Equal("success", success.animationName);
-		// Success lasts 1.5 s plus 0.5 to 2 s; then the loop plays it again.
-		Do("wait 3.6");
+		// Success lasts 1.5 s plus 0.5 to 2 s, stand 1 s; then the loop plays success again.
+		Do("wait 4.6");
 		Assert.Equal("success", success.animationName);
 	}
 

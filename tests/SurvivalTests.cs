@@ -270,6 +270,8 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 		AlarmRang();
 		PlayStage(false);
 		Application.CaptureScreenshotFails = true;
+		// An earlier capture's file does not count as this capture's.
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "screenshot.png"), "");
 		GameObject facebook = Active("FacebookButton");
 		Active("Screenshot").SendMessage("takeScreenshot");
 		Do("wait 0.3");
