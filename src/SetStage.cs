@@ -233,10 +233,9 @@ public class SetStage : MonoBehaviour {
 				{
 					gameOverDialog.SetActive(true);
 					snoozeButton.SetActive(false);
-					System.DateTime now = System.DateTime.Now;
 					// The player gets ten minutes on the game-over dialog before Update forces
 					// failureStage.
-					limitTime = System.DateTime.Now.AddMinutes(10);
+					limitTime = System.DateTime.Now.AddMinutes(LIMIT_TIME);
 				}
 				else
 				{
