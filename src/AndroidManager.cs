@@ -79,18 +79,14 @@ public class AndroidManager : MonoBehaviour {
     {
         if (alarmService == null) return false;
 
-        bool ret = alarmService.Call<bool>(methodName);
-
-        return ret;
+        return alarmService.Call<bool>(methodName);
     }
 
     public string callJavaMethodWithStringResult(string methodName)
     {
         if (alarmService == null) return null;
 
-        string ret = alarmService.Call<string>(methodName);
-
-        return ret;
+        return alarmService.Call<string>(methodName);
     }
   
     
@@ -162,15 +158,11 @@ public class AndroidManager : MonoBehaviour {
     public int getClientVolumeAndSetVolume ( float alarmVolume ) {
     	// Returns the device volume in use before the change so it can be restored later with
     	// setVolume; returns 0 without the service.
-    	int ret = 0;
-    	
     	if ( alarmService == null ) {
 			return 0;
 		}
 	
-        ret = alarmService.Call<int> ( "getClientVolumeAndSetVolume", alarmVolume );
-        
-        return ret;
+        return alarmService.Call<int> ( "getClientVolumeAndSetVolume", alarmVolume );
 	}
 	
     /*
@@ -190,13 +182,11 @@ public class AndroidManager : MonoBehaviour {
 	public string registerAlarm ( string alarmTimeStr, int repeatDayFlag ) {
 		// The key returned here is what unregisterAlarm takes later; it is null without the
 		// service.
-		string retKey = null;
-
     	if ( alarmService == null ) {
 			return null;
 		}
 	
-        retKey = alarmService.Call<string> ( "registerAlarm", alarmTimeStr, repeatDayFlag );
+        string retKey = alarmService.Call<string> ( "registerAlarm", alarmTimeStr, repeatDayFlag );
 
         GM.DebugLog ( "retKey: " + retKey );
         

@@ -45,7 +45,7 @@ public class ClockLoadingIndicator : MonoBehaviour
             // Both hands show a fake time based on the current seconds and milliseconds; the
             // minute hand turns twice a second and the hour hand twice every 12 seconds.
             float hour = (((now.Second % 12) * 1000) + now.Millisecond) / 12000.0f;
-            float minute =  ((float)(now.Millisecond)) / 1000.0f;
+            float minute = now.Millisecond / 1000.0f;
             hourHands.gameObject.transform.rotation = Quaternion.Euler(0, 0, -360 * hour * 2.0f);
             minHands.gameObject.transform.rotation = Quaternion.Euler(0, 0, -360 * minute * 2.0f);
         }

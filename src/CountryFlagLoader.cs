@@ -40,8 +40,7 @@ public class CountryFlagLoader : MonoBehaviour
 		countryFlagDialog = GameObject.Find("CountryFlagDialog");
 		inputDialog = GameObject.Find("InputDialog");
 
-		string defaultCountryCode;
-		defaultCountryCode = GM.Instance.countryCode;
+		string defaultCountryCode = GM.Instance.countryCode;
 
 		// A previously entered country overrides the device country; if the code is unknown to
 		// getCountryFlag, the selection stays unchanged.

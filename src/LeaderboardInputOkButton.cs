@@ -59,12 +59,11 @@ public class LeaderboardInputOkButton : MonoBehaviour {
 	{
 		GM.Instance.showLoading(false);
 		
-		ZombieAlarm.ScoreResult result = null;
 		if (response.error != null) {
 			GM.DebugLogError("failed to uploadscore www.error = " + response.error);
 			return;
 		}
-		result = Newtonsoft.Json.JsonConvert.DeserializeObject<ZombieAlarm.ScoreResult>(response.text);
+		ZombieAlarm.ScoreResult result = Newtonsoft.Json.JsonConvert.DeserializeObject<ZombieAlarm.ScoreResult>(response.text);
 		if(result == null || result.result != "success")
 		{
 			GM.DebugLogError("failed to load leaderboardData error");

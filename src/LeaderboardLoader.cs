@@ -47,14 +47,13 @@ public class LeaderboardLoader : MonoBehaviour {
 	//load data callback
 	void loadDataCallback(WWW www)
 	{
-		ZombieAlarm.ScoreResult result = null;
 		// Every exit path hides the loading indicator.
 		if (www.error != null) {
 			GM.DebugLogError("failed to load leaderboardData www.error = " + www.error);
 			GM.Instance.showLoading(false);
 			return;
 		}
-		result = Newtonsoft.Json.JsonConvert.DeserializeObject<ZombieAlarm.ScoreResult>(www.text);
+		ZombieAlarm.ScoreResult result = Newtonsoft.Json.JsonConvert.DeserializeObject<ZombieAlarm.ScoreResult>(www.text);
 		if(result == null || result.result != "success")
 		{
 			GM.DebugLogError("failed to load leaderboardData error");

@@ -92,10 +92,9 @@ using ZombieAlarm;
 				}
 			}
 				
-			List<Unlock> copied = new List<Unlock>();
 			// Copy first so that Reverse reorders only this list, not the saved one. The last
 			// unlock is listed first.
-			copied = G.saveData.unlockedMovies.GetRange(0, G.saveData.unlockedMovies.Count);
+			List<Unlock> copied = G.saveData.unlockedMovies.GetRange(0, G.saveData.unlockedMovies.Count);
 			copied.Reverse();
 			for (int i = 0; i < G.saveData.unlockedMovies.Count; i++)
 			{
@@ -128,7 +127,7 @@ using ZombieAlarm;
 			
 			Unlock unlock = G.getMovieUnlockInfo(index);
 			
-			if (G.getMovieUnlockInfo(index) != null)
+			if (unlock != null)
 			{
 				unlock.isNew = false;
 				GM.Instance.save();

@@ -421,9 +421,7 @@ namespace ZombieAlarm
 
             // The system is given local wall-clock time text, while this class keeps UTC.
             string dateString = normalAlarmTime.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss");
-			string systemAlarmKey = null;
-			
-			systemAlarmKey = AndroidManager.getInstance().registerAlarm(dateString, repeatDayFlag);
+			string systemAlarmKey = AndroidManager.getInstance().registerAlarm(dateString, repeatDayFlag);
 			
 			// On a null key the old key has already been cleared, so the alarm stays unbooked.
 			if (systemAlarmKey != null)
@@ -454,10 +452,9 @@ namespace ZombieAlarm
                 unregisterSnoozeFromSystem();
 
             string dateString = snoozeAlarmTime.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss");
-            string systemAlarmKey = null;
 
             // Snooze wake-ups are booked with repeat flag 0, so they ring once.
-            systemAlarmKey = AndroidManager.getInstance().registerAlarm(dateString, 0);
+            string systemAlarmKey = AndroidManager.getInstance().registerAlarm(dateString, 0);
 
             if (systemAlarmKey != null)
                 snoozeAlarmSystemKey = systemAlarmKey;
