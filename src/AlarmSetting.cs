@@ -72,7 +72,7 @@ public class AlarmSetting : MonoBehaviour {
 		// setting scenes; otherwise it clones the alarm being edited, or starts a new one.
 		if ( sceneName.Equals ( "AlarmSetting" ) || sceneName.Equals ( "AlarmRepeatDaySetting" ) ) {
 			// Deserialize
-			ZombieAlarm.AlarmInfo loadedAlarmInfo = getDesirializedAlarmInfo ();
+			ZombieAlarm.AlarmInfo loadedAlarmInfo = getDeserializedAlarmInfo ();
 			
 			if ( loadedAlarmInfo != null ) {
 				dummyAlarmInfo = loadedAlarmInfo;
@@ -531,7 +531,7 @@ public class AlarmSetting : MonoBehaviour {
 		PlayerPrefs.SetString ( "dummyAlarmInfo", serializedObj );
 	}
 	
-	ZombieAlarm.AlarmInfo getDesirializedAlarmInfo () {
+	ZombieAlarm.AlarmInfo getDeserializedAlarmInfo () {
 		// With no stored working copy this returns null, and Start then clones or creates the
 		// alarm instead.
 		string serializedObj = PlayerPrefs.GetString ( "dummyAlarmInfo", null );

@@ -25,15 +25,15 @@ public class InstantAlarm : MonoBehaviour {
 
 		System.DateTime now = System.DateTime.Now;
 		// Rebuilt from whole fields to drop milliseconds before adding the countdown.
-		System.DateTime cloneNow = new System.DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second).AddSeconds(countdownSeconds);
+		System.DateTime alarmTime = new System.DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second).AddSeconds(countdownSeconds);
 		GM.DebugLog(string.Format("now: {0}", now.ToString()));
-		GM.DebugLog(string.Format("now clone: {0}", cloneNow.ToString()));
+		GM.DebugLog(string.Format("alarm time: {0}", alarmTime.ToString()));
 
 		//set alarm preference settings
 		string tempAmPm = "AM";
-		int tempHour = cloneNow.Hour;
-		int tempMinute = cloneNow.Minute;
-		int tempSecond = cloneNow.Second;
+		int tempHour = alarmTime.Hour;
+		int tempMinute = alarmTime.Minute;
+		int tempSecond = alarmTime.Second;
 		// Stored as 12-hour parts, so 15 becomes 3 PM, 12 stays 12 PM and 0 becomes 12 AM.
 		if (tempHour >= 12) {
 			tempAmPm = "PM";

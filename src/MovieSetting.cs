@@ -29,13 +29,13 @@ using ZombieAlarm;
 		void Start ()
 		{
 			G = GM.Instance;
-			string prevSceneName = Application.loadedLevelName;
+			string sceneName = Application.loadedLevelName;
 
-			if (prevSceneName.Equals("VhsList"))
+			if (sceneName.Equals("VhsList"))
 			{
 				vhsCount.text = string.Format("{0}/{1}", G.saveData.unlockedMovies.Count, G.gameData.movies.Count);
 			}
-			else if (prevSceneName.Equals("VhsDescription"))
+			else if (sceneName.Equals("VhsDescription"))
 			{
 				// The stored value must begin with two digits. After saveSelectedMovieIndex it
 				// holds only the unlock index, e.g. "12" gives movie 12.
@@ -67,9 +67,9 @@ using ZombieAlarm;
 		private void saveSelectedMovieIndex()
 		{
 			//saves actual index
-			string prevIndex = PlayerPrefs.GetString("selectedMovieObjectName").Split(new char[] {'@'})[1];
+			string movieIndex = PlayerPrefs.GetString("selectedMovieObjectName").Split(new char[] {'@'})[1];
 
-			PlayerPrefs.SetString("selectedMovieObjectName", prevIndex);
+			PlayerPrefs.SetString("selectedMovieObjectName", movieIndex);
 			
 		}
 		

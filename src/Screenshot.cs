@@ -59,13 +59,13 @@ using UnityEngine;
 			}
 			
 			Localization loc = Localization.instance;
-			string dialogConfirmButtonTitel = loc.Get("DIALOG_CONFIRM");
+			string dialogConfirmButtonTitle = loc.Get("DIALOG_CONFIRM");
 			
 			if (success == "1")
 			{
 				string title = loc.Get("FB_SHARE_SUCCESS");
 				
-				NativeAlertDialog.showAlertDialog(title, string.Empty, dialogConfirmButtonTitel, null);
+				NativeAlertDialog.showAlertDialog(title, string.Empty, dialogConfirmButtonTitle, null);
 				
 				// A scene object named "FacebookButton" must exist and be active, or Find returns
 				// null.
@@ -82,7 +82,7 @@ using UnityEngine;
 				string title = loc.Get("FB_SHARE_FAILED");
 				string message = loc.Get("FB_SHARE_FAILED_MESSAGE");
 				
-				NativeAlertDialog.showAlertDialog(title, message, dialogConfirmButtonTitel, null);
+				NativeAlertDialog.showAlertDialog(title, message, dialogConfirmButtonTitle, null);
 			}
 			
 			isUploading = false;
