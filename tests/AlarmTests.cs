@@ -58,7 +58,7 @@ public class AlarmTests : PlayTest
 		return t.ToString("yyyy-MM-dd HH:mm:ss");
 	}
 
-	/// <summary>J1: a row shows the time, lit repeat days and the on box.</summary>
+	/// <summary>A row shows the time, lit repeat days and the on box.</summary>
 	[Fact]
 	public void ListRowShowsTimeRepeatDaysAndState()
 	{
@@ -75,7 +75,7 @@ public class AlarmTests : PlayTest
 		Assert.Equal(new[] { 0.4f, 1, 1, 1, 1, 1, 0.4f }, days.Select(d => d.color.r));
 	}
 
-	/// <summary>J2: clicking a row switches it off and on, saved, unbooked and booked again.</summary>
+	/// <summary>Clicking a row switches it off and on, saved, unbooked and booked again.</summary>
 	[Fact]
 	public void ClickingRowTogglesSavesAndRebooks()
 	{
@@ -91,7 +91,7 @@ public class AlarmTests : PlayTest
 		Assert.Contains("phone alarm 2 " + Next(7, 0) + " 0", shown);
 	}
 
-	/// <summary>J3: a new alarm starts at the defaults and saves what was set on screen.</summary>
+	/// <summary>A new alarm starts at the defaults and saves what was set on screen.</summary>
 	[Fact]
 	public void NewAlarmSavesWhatWasSetAndIsBooked()
 	{
@@ -111,7 +111,7 @@ public class AlarmTests : PlayTest
 		Assert.True(Alarm().isAlarmEnabled && !Alarm().sound && !Alarm().vibrate && Alarm().volume == 0.4f);
 	}
 
-	/// <summary>J4: editing replaces the listed alarm; a picked time left unsaved changes nothing.</summary>
+	/// <summary>Editing replaces the listed alarm; a picked time left unsaved changes nothing.</summary>
 	[Fact]
 	public void EditReplacesAlarmAndLeavingWithoutSavingKeepsIt()
 	{
@@ -130,7 +130,7 @@ public class AlarmTests : PlayTest
 		Assert.Equal(8, Alarm().setAlarmTime.hour);
 	}
 
-	/// <summary>J5: day buttons and radios in the repeat scene; the days come back to AlarmSetting as circles.</summary>
+	/// <summary>Day buttons and radios in the repeat scene; the days come back to AlarmSetting as circles.</summary>
 	[Fact]
 	public void RepeatDaysPickedByButtonsShowAsCircles()
 	{
@@ -151,7 +151,7 @@ public class AlarmTests : PlayTest
 		Assert.Equal(new[] { 0, 1, 6 }, Alarm().getRepeatDays());
 	}
 
-	/// <summary>J5: all / weekdays / weekends presets, the radio on reopening, and rollback to the saved days.</summary>
+	/// <summary>All / weekdays / weekends presets, the radio on reopening, and rollback to the saved days.</summary>
 	[Fact]
 	public void RepeatDayPresetsAndRollback()
 	{
@@ -170,7 +170,7 @@ public class AlarmTests : PlayTest
 		Assert.Equal(5, Do("show").Split('\n').Count(l => l.EndsWith("/icon = [circle_day]")));
 	}
 
-	/// <summary>J6: the time picker's answer shows as AM/PM, hour and minute.</summary>
+	/// <summary>The time picker's answer shows as AM/PM, hour and minute.</summary>
 	[Fact]
 	public void TimePickerSetsLabels()
 	{
@@ -182,7 +182,7 @@ public class AlarmTests : PlayTest
 		Assert.Contains(Label("AlarmSetting/amPmLabel", "AM") + "\n" + Label("AlarmSetting/hourLabel", "12") + "\n" + Label("AlarmSetting/minuteLabel", "05"), shown);
 	}
 
-	/// <summary>J7, J29: the two-button dialog; Cancel keeps the alarm, Delete removes it and goes to Main.</summary>
+	/// <summary>The two-button dialog; Cancel keeps the alarm, Delete removes it and goes to Main.</summary>
 	[Fact]
 	public void DeleteAsksThenRemovesAlarm()
 	{
@@ -201,7 +201,7 @@ public class AlarmTests : PlayTest
 		Assert.DoesNotContain("AlarmItem", Do("show"));
 	}
 
-	/// <summary>J8: every enabled alarm is booked; a weekday alarm for its next weekday, its key kept.</summary>
+	/// <summary>Every enabled alarm is booked; a weekday alarm for its next weekday, its key kept.</summary>
 	[Fact]
 	public void EnabledAlarmsAreBookedForTheirNextDay()
 	{
@@ -213,7 +213,7 @@ public class AlarmTests : PlayTest
 		Assert.Equal(new BookedAlarm(Alarm(1).normalAlarmSystemKey, Next(6, 5), 0), booked.Single(b => b.RepeatFlag == 0));
 	}
 
-	/// <summary>J9: the phone rings, the game starts on that alarm with its volume, and the old volume comes back.</summary>
+	/// <summary>The phone rings, the game starts on that alarm with its volume, and the old volume comes back.</summary>
 	[Fact]
 	public void RungAlarmStartsGameWithItsSound()
 	{
@@ -230,7 +230,7 @@ public class AlarmTests : PlayTest
 		Assert.Equal(7, Phone.Volume);
 	}
 
-	/// <summary>J10: snoozing in the game books the snooze and quits; the list shows it and a click cancels it.</summary>
+	/// <summary>Snoozing in the game books the snooze and quits; the list shows it and a click cancels it.</summary>
 	[Fact]
 	public void SnoozeIsBookedShownAndCancelled()
 	{
@@ -250,7 +250,7 @@ public class AlarmTests : PlayTest
 		Assert.Null(Alarm().normalAlarmSystemKey);
 	}
 
-	/// <summary>J10: the snooze button asks for the alarm check (the alarm is booked anew) and goes to Main.</summary>
+	/// <summary>The snooze button asks for the alarm check (the alarm is booked anew) and goes to Main.</summary>
 	[Fact]
 	public void SnoozeButtonChecksAlarmsAndGoesToMain()
 	{
@@ -261,7 +261,7 @@ public class AlarmTests : PlayTest
 		Assert.Equal("2", Alarm().normalAlarmSystemKey);
 	}
 
-	/// <summary>J11: the instant alarm makes the phone ring within its seconds, and its stage can be cleared.</summary>
+	/// <summary>The instant alarm makes the phone ring within its seconds, and its stage can be cleared.</summary>
 	[Fact]
 	public void InstantAlarmRings()
 	{
@@ -276,7 +276,7 @@ public class AlarmTests : PlayTest
 		Assert.Equal("", PlayerPrefs.GetString("alarmAmPm"));
 	}
 
-	/// <summary>J12: Main counts down to the alarm booked for the coming hour; 00 with none.</summary>
+	/// <summary>Main counts down to the alarm booked for the coming hour; 00 with none.</summary>
 	[Fact]
 	public void RemainingTimeCountsDown()
 	{
@@ -291,7 +291,7 @@ public class AlarmTests : PlayTest
 
 	static TimeSpan Remaining() => new TimeSpan(int.Parse(Find<UILabel>("RemainHour").text), int.Parse(Find<UILabel>("RemainMinute").text), int.Parse(Find<UILabel>("RemainSecond").text));
 
-	/// <summary>J30: the exit button returns to the scene kept as "prevSceneName".</summary>
+	/// <summary>The exit button returns to the scene kept as "prevSceneName".</summary>
 	[Fact]
 	public void ExitButtonReturnsToPreviousScene()
 	{

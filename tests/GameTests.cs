@@ -8,7 +8,7 @@ using Xunit;
 using ZombieAlarm;
 
 /// <summary>
-/// The game jobs (J13-J22): a stage started by a rung alarm or by `load`, driven with the host's
+/// The game: a stage started by a rung alarm or by `load`, driven with the host's
 /// actions and the graphs' messages, read back from `show`, the FSM variables and the save data.
 /// </summary>
 public class GameTests : PlayTest

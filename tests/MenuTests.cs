@@ -13,7 +13,7 @@ public abstract class MenuPlayTest : PlayTest
 	/// <summary>
 	/// The first saved alarm (a new one if none is saved) is the one that rang: GM keeps it as
 	/// lastActivatedAlarmInfo, as a stage opened by a ringing alarm does (the phone's ring itself
-	/// is the alarm jobs' part).
+	/// is tested with the alarms).
 	/// </summary>
 	protected void AlarmRang()
 	{
@@ -105,7 +105,6 @@ public abstract class MenuPlayTest : PlayTest
 
 public class MenuTests : MenuPlayTest
 {
-	// J23
 	[Fact]
 	public void MainShowsWaveScoreShiftedPrefixesNewMovieIconAndNavigates()
 	{
@@ -132,7 +131,6 @@ public class MenuTests : MenuPlayTest
 		Assert.DoesNotContain("movieNewIcon", Do("show"));
 	}
 
-	// J24
 	[Fact]
 	public void HistoryShowsSummaryAndOneRowPerGradedStage()
 	{
@@ -153,7 +151,7 @@ public class MenuTests : MenuPlayTest
 		Assert.Equal(new[] { "1", "10", "icon_a" }, new[] { Text(won, "survivalDay"), Text(won, "killedZombieCount"), Sprite(won, "grade") });
 	}
 
-	// J24 rules: newest session first, a divider (DeadLine) before each later session whose first
+	// History rules: newest session first, a divider (DeadLine) before each later session whose first
 	// stage is graded, ungraded stages skipped; rows 68 units apart, each divider adds 20 of gap
 	// and sits 2 above the next row. Stages: 'w' won, 'l' lost (a loss ends the session), '2' lost
 	// with the new-session button pressed twice, which leaves a session with only an ungraded stage.
@@ -199,7 +197,6 @@ public class MenuTests : MenuPlayTest
 		Assert.Equal(expected, string.Join(" ", shown));
 	}
 
-	// J25
 	[Fact]
 	public void MoviesListNewestFirstAndOpenDescriptionAndPlayUrl()
 	{
@@ -226,7 +223,7 @@ public class MenuTests : MenuPlayTest
 		Assert.DoesNotContain("01_MovieContent(Clone)@00/newIcon", again);
 	}
 
-	// J25 rule: poster index skips 7, so unlock 7 and up use the poster one further on.
+	// Movie list rule: poster index skips 7, so unlock 7 and up use the poster one further on.
 	[Theory]
 	[InlineData(6, "MOV_007")]
 	[InlineData(7, "MOV_009")]
@@ -241,7 +238,6 @@ public class MenuTests : MenuPlayTest
 		Shows(Do("send " + row + " OnClick", "show"), "MovieSetting/title = \"Movie " + index + "\"", "MovieSetting/poster = [" + sprite + "]");
 	}
 
-	// J26
 	[Fact]
 	public void StoriesShowCountsAndTheStoryRows()
 	{
@@ -259,7 +255,6 @@ public class MenuTests : MenuPlayTest
 		}
 	}
 
-	// J27
 	[Fact]
 	public void LionellPlaysRandomThenStandInMainAndSuccessLoopAfterAClear()
 	{
@@ -280,7 +275,6 @@ public class MenuTests : MenuPlayTest
 		Assert.Equal("success", success.animationName);
 	}
 
-	// J28
 	[Fact]
 	public void LoadingIndicatorShowsTurnsAndHides()
 	{
@@ -304,7 +298,6 @@ public class MenuTests : MenuPlayTest
 		Assert.True(clock.activeSelf);
 	}
 
-	// J31
 	[Fact]
 	public void HistoryRowsBelowTheScrollViewHideTheirContent()
 	{
@@ -322,7 +315,6 @@ public class MenuTests : MenuPlayTest
 		Assert.Equal(7, shown.Split('\n').Count(line => line.Contains("/content/grade = [icon_a]")));
 	}
 
-	// J36
 	[Fact]
 	public void SavedAlarmsSessionsAndMoviesAreShownAfterARestart()
 	{

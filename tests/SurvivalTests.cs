@@ -75,7 +75,6 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 	static GameObject FlagRow(string countryName) =>
 		Engine.Objects.Single(g => g.name == "CountryFlagItem(Clone)" && Text(g, "CountryNameLabel") == countryName);
 
-	// J32
 	[Fact]
 	public void SurvivalStartsOnlyOnceTheStorePurchaseIsPaid()
 	{
@@ -106,7 +105,6 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 		Assert.Equal(inMemory, Newtonsoft.Json.JsonConvert.SerializeObject(GM.db.normalSaveData));
 	}
 
-	// J33
 	[Fact]
 	public void LeaderboardInputPrefillsPicksAFlagUploadsAndCancels()
 	{
@@ -150,7 +148,6 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 		Assert.Single(TopScores());
 	}
 
-	// J33, the server stopped
 	[Fact]
 	public void LeaderboardInputOkWithTheServerStoppedLogsAndHidesLoading()
 	{
@@ -170,7 +167,6 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 		Assert.False(GM.Instance.session.scoreUploaded);
 	}
 
-	// J34
 	[Fact]
 	public void LeaderboardListsTwoPlayersInScoreOrderAndTheOwnBestRow()
 	{
@@ -194,7 +190,6 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 		Assert.False(LoadingClock().activeSelf);
 	}
 
-	// J34, the server stopped
 	[Fact]
 	public void LeaderboardWithTheServerStoppedLogsAndHidesLoading()
 	{
@@ -210,7 +205,7 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 		Assert.Contains("MyLeaderboardItem/EmptyLabel", Do("show"));
 	}
 
-	// J34 rule: ranks 1 to 3 show a medal, 4 and below the number.
+	// Leaderboard rule: ranks 1 to 3 show a medal, 4 and below the number.
 	[Fact]
 	public void LeaderboardRowsShowMedalsForTheTopThreeAndNumbersBelow()
 	{
@@ -239,7 +234,6 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 		Assert.Contains("MyLeaderboardItem/EmptyLabel", Do("show"));
 	}
 
-	// J35
 	[Fact]
 	public void FacebookShareHidesCapturesSharesAndDisablesTheButton()
 	{
@@ -262,7 +256,7 @@ public class SurvivalTests : MenuPlayTest, IDisposable
 		Assert.False(Active("FacebookButton").GetComponent<UIImageButton>().isEnabled);
 	}
 
-	// J35, the capture fails: the listed objects stay hidden while no file comes, and the phone's
+	// The capture fails: the listed objects stay hidden while no file comes, and the phone's
 	// failure answer opens the failure dialog and leaves the button enabled.
 	[Fact]
 	public void FacebookShareFailureOpensTheFailureDialog()
