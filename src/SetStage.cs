@@ -351,7 +351,7 @@ public class SetStage : MonoBehaviour {
 		else
 			zombiePrefab = zombieSpawnerFSM.FsmVariables.GetFsmGameObject("normalZombie").Value;
 		
-		GameObject zombie = (GameObject)Instantiate(zombiePrefab, new Vector3(position.x, position.y, position.z), Quaternion.identity);
+		GameObject zombie = (GameObject)Instantiate(zombiePrefab, position, Quaternion.identity);
 		
 		ZombieAction zombieAction = zombie.GetComponent<ZombieAction>();
 		zombieAction.type = zombieType;
@@ -466,7 +466,7 @@ public class SetStage : MonoBehaviour {
 		int currentKilledCount = gameManagerFSM.FsmVariables.GetFsmInt("currentKilledCount").Value;
 		// Example: 7 killed out of 20 gives 35. Truncated, not rounded. A stage zombie count of
 		// zero divides by zero.
-		float percent = (float)currentKilledCount / (float)G.stageGameData.stageZombieCount * 100.0f;
+		float percent = (float)currentKilledCount / G.stageGameData.stageZombieCount * 100.0f;
 		return (int)percent;	
 	}
 	
@@ -474,7 +474,7 @@ public class SetStage : MonoBehaviour {
 	{
 		// Gives a fraction from 0 to 1 of the maximum, e.g. 450 of 600 gives 0.75. Energy can go
 		// below zero after game over.
-		return (float)currentWallEnergy / (float)maximumWallEnergy;
+		return (float)currentWallEnergy / maximumWallEnergy;
 	}
 	
 	private int getPlayScore(int backgroundShooting, int shootingCount, float accuracyCorrectionValue, float wallEnergyRatio, float wallEnergyCorrectionValue)
@@ -492,7 +492,7 @@ public class SetStage : MonoBehaviour {
 		// Shots that did not hit the background count as accurate. Example: 50 shots, 10 on
 		// background, factor 1 gives 0.8, and with 0.75 energy 1000*0.8*0.75 = 600.
 		int missedShootingCount = shootingCount - backgroundShootingCount;
-		return (float)missedShootingCount / (float)shootingCount * accuracyCorrectionValue;
+		return (float)missedShootingCount / shootingCount * accuracyCorrectionValue;
 	}
 	
 	private int getSurviveDaysBonus(int playScore, int surviveDay, float dayCorrectionValue)
@@ -664,7 +664,7 @@ public class SetStage : MonoBehaviour {
 	public int getTutorialZombieKilledPercent()
 	{
 		int currentKilledCount = gameManagerFSM.FsmVariables.GetFsmInt("currentKilledCount").Value;
-		float percent = (float)currentKilledCount / 6.0f * 100.0f;
+		float percent = currentKilledCount / 6.0f * 100.0f;
 		return (int)percent;	
 	}
 	
